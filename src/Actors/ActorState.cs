@@ -1,0 +1,6 @@
+namespace Actors
+{
+    public abstract class ActorState
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Actors
+{
+    public sealed class FleeState : ActorState
+    {
+    }
+}

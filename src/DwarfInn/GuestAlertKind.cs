@@ -1,0 +1,9 @@
+namespace DwarfInn
+{
+    public enum GuestAlertKind
+    {
+        None,
+        Investigating,
+        Fleeing,
+    }
+}

@@ -1,0 +1,9 @@
+namespace DwarfInn
+{
+    public enum GuestBadgeKind
+    {
+        None,
+        Generous,
+        Asleep,
+    }
+}

@@ -1,0 +1,8 @@
+namespace DwarfInn
+{
+    public enum GuestStage
+    {
+        Waiting,
+        AwaitingPayment,
+    }
+}

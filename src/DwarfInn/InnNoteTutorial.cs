@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace DwarfInn
+{
+    public sealed class InnNoteTutorial : MonoBehaviour
+    {
+        public Notes.ReadableNote ActiveNote { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace DwarfInn
+{
+    public sealed class ShopTrip : MonoBehaviour
+    {
+        public bool IsAtShop { get; set; }
+    }
+}

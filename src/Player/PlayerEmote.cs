@@ -1,0 +1,6 @@
+namespace Player {
+    public enum PlayerEmote {
+        None,
+        Cheer,
+    }
+}
