@@ -87,7 +87,16 @@ public class HudJobTests
         InnScene scene = InnScene.Build();
         ObjectiveMarkersView.ShowPing(scene.Network, new Vector3(-5f, 1f, 19.5f), -Vector3.forward, Color.white, "Brom");
         ObjectiveMarkersView.ShowPing(scene.Network, new Vector3(0f, 1.6f, 19.5f), -Vector3.forward, Color.white, "Brom");
-        scene.Step(3.5f);
+        var guest = new GameObject("Visitor");
+        guest.SetActive(false);
+        guest.AddComponent<NetworkPlayer>().isOwner = false;
+        guest.SetActive(true);
+        ObjectiveMarkersView.ShowPing(guest.GetComponent<NetworkPlayer>(), new Vector3(5f, 1f, 19.5f), -Vector3.forward, Color.white, "Visitor");
+        scene.Step(0.1f);
+        Assert.Equal(2, Drive.Hud(scene, "Ping").Count);
+        // A player who leaves takes its ping along.
+        Object.Destroy(guest);
+        scene.Step(3.4f);
         Assert.Equal("Ping Objective | (0.50, 0.50) | ? | Brom", Assert.Single(Drive.Hud(scene, "Ping")));
         Assert.Equal(0.5f, Assert.Single(Drive.Shown<TMP_Text>(scene, "Ping Objective", "Player Name")).alpha, 1);
         scene.Step(0.6f);

@@ -17,6 +17,10 @@ public class PlayerJobTests
         scene.Step(0.1f);
         Drive.Hold(scene, 0.05f, Forward);
         Assert.InRange(scene.Motor.PlanarSpeed, 2.5f, 3.5f);
+        Drive.Hold(scene, 0.5f, Forward);
+        // Reversing brakes harder than letting go would.
+        Drive.Hold(scene, 2 * InnScene.FrameSeconds, "<Keyboard>/s");
+        Assert.Equal(4f - 84f * 2f * InnScene.FrameSeconds, scene.Motor.PlanarSpeed, 2);
         Drive.Hold(scene, 0.5f, Forward, "<Keyboard>/d");
         Assert.Equal(4f, scene.Motor.PlanarSpeed, 3);
         Drive.Hold(scene, 0.5f, Forward, "<Keyboard>/leftShift");
@@ -37,6 +41,19 @@ public class PlayerJobTests
         Drive.Hold(scene, 0.3f, "<Keyboard>/space");
         Assert.False(scene.Motor.IsGrounded);
         Assert.InRange(scene.Player.transform.position.y, 1f, 1.25f);
+        // A press just before landing is buffered and takes off on touchdown.
+        while (scene.Player.transform.position.y > 0.4f)
+        {
+            scene.Step(InnScene.FrameSeconds);
+        }
+        Drive.Hold(scene, InnScene.FrameSeconds, "<Keyboard>/space");
+        scene.Step(0.15f);
+        Assert.True(scene.Player.transform.position.y > 0.3f);
+        scene.Step(1f);
+        // A tap is let go at once, which cuts the rise short.
+        Drive.Hold(scene, InnScene.FrameSeconds, "<Keyboard>/space");
+        scene.Step(0.2f);
+        Assert.InRange(scene.Player.transform.position.y, 0.2f, 0.5f);
         scene.Step(1f);
         Assert.True(scene.Motor.IsGrounded);
         Assert.Equal(0f, scene.Player.transform.position.y, 2);
