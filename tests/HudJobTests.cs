@@ -44,10 +44,12 @@ public class HudJobTests
     {
         InnScene scene = InnScene.Build();
         scene.Step(0.1f);
-        Color[] colours = Drive.Shown<TMP_Text>(scene, "Alert", "Mark").Select(mark => mark.color).ToArray();
+        // The investigating guest stands left of the fleeing one.
+        Color[] colours = scene.View.transform.Cast<RectTransform>().Where(t => t.name == "Alert" && t.gameObject.activeSelf)
+            .OrderBy(t => t.anchorMin.x).Select(t => t.Find("Mark").GetComponent<TMP_Text>().color).ToArray();
         Assert.Equal(2, colours.Length);
-        Assert.Contains(colours, c => c.r == 0.9f && c.g == 0.2f);
-        Assert.Contains(colours, c => c.r == 1f && c.g == 0.85f);
+        Assert.Equal((1f, 0.85f), (colours[0].r, colours[0].g));
+        Assert.Equal((0.9f, 0.2f), (colours[1].r, colours[1].g));
         scene.Player.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
         scene.Step(0.1f);
         Assert.Empty(Drive.Hud(scene, "Alert"));

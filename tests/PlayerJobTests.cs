@@ -57,6 +57,11 @@ public class PlayerJobTests
         scene.Step(1f);
         Assert.True(scene.Motor.IsGrounded);
         Assert.Equal(0f, scene.Player.transform.position.y, 2);
+        // Coyote time: a press just after the ground falls away still takes off.
+        scene.Player.transform.position = new Vector3(0f, 0.5f, 0f);
+        scene.Step(2 * InnScene.FrameSeconds);
+        Drive.Hold(scene, 0.1f, "<Keyboard>/space");
+        Assert.True(scene.Player.transform.position.y > 0.8f);
     }
 
     [Fact]
