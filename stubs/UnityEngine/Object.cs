@@ -10,7 +10,6 @@ namespace UnityEngine
         private readonly int entityId = ++nextEntityId;
         private string objectName = string.Empty;
         internal bool destroyed;
-        internal bool destroyPending;
 
         public virtual string name
         {
@@ -59,7 +58,7 @@ namespace UnityEngine
         internal virtual Object Copy()
         {
             var copy = (Object)MemberwiseClone();
-            copy.destroyed = copy.destroyPending = false;
+            copy.destroyed = false;
             return copy;
         }
 
@@ -86,7 +85,6 @@ namespace UnityEngine
         {
             if (target)
             {
-                target.destroyPending = true;
                 Engine.PendingDestroy.Add(target);
             }
         }

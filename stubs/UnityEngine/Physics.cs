@@ -20,7 +20,7 @@ namespace UnityEngine
                 if (Cast(box.bounds, origin, direction, out float distance, out Vector3 normal) && distance <= maxDistance && (!found || distance < hitInfo.distance))
                 {
                     found = true;
-                    hitInfo = new RaycastHit { point = origin + direction * distance, normal = normal, distance = distance, collider = box };
+                    hitInfo = new RaycastHit { point = origin + direction * distance, normal = normal, distance = distance };
                 }
             }
             return found;
