@@ -34,7 +34,7 @@ namespace UnityEngine
         public static int OverlapCapsuleNonAlloc(Vector3 point0, Vector3 point1, float radius, Collider[] results, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
             Collider[] found = OverlapCapsule(point0, point1, radius, layerMask, queryTriggerInteraction);
-            int count = Mathf.Max(0, System.Math.Min(found.Length, results.Length));
+            int count = System.Math.Min(found.Length, results.Length);
             System.Array.Copy(found, results, count);
             return count;
         }
