@@ -66,14 +66,12 @@ namespace UnityEngine.InputSystem
             }
             foreach (InputControl[] binding in bindings)
             {
-                Vector2 value = Read(binding[0], previousFrame);
-                InputControl driver = binding[0];
-                if (binding.Length == 4)
-                {
-                    value = new Vector2(Read(binding[3], previousFrame).x - Read(binding[2], previousFrame).x,
-                        Read(binding[0], previousFrame).x - Read(binding[1], previousFrame).x);
-                    driver = Array.Find(binding, part => Read(part, previousFrame).x > 0f);
-                }
+                bool composite = binding.Length == 4;
+                Vector2 value = composite
+                    ? new Vector2(Read(binding[3], previousFrame).x - Read(binding[2], previousFrame).x,
+                        Read(binding[0], previousFrame).x - Read(binding[1], previousFrame).x)
+                    : Read(binding[0], previousFrame);
+                InputControl driver = composite ? Array.Find(binding, part => Read(part, previousFrame).x > 0f) : binding[0];
                 if (value.sqrMagnitude > best.sqrMagnitude)
                 {
                     best = value;

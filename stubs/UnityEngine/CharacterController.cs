@@ -30,9 +30,9 @@ namespace UnityEngine
             transform.position += motion;
             isGrounded = false;
             var hits = new List<ControllerColliderHit>();
+            float half = Mathf.Max(0f, height * 0.5f - radius);
             foreach (BoxCollider box in Physics.Colliders(~0, QueryTriggerInteraction.Ignore))
             {
-                float half = Mathf.Max(0f, height * 0.5f - radius);
                 Vector3 middle = transform.position + center;
                 Vector3 top = middle + Vector3.up * half, bottom = middle - Vector3.up * half;
                 if (box.transform.IsChildOf(transform) || !Physics.Penetration(box.bounds, top, bottom, radius, out Vector3 push, out Vector3 point))
