@@ -165,6 +165,7 @@ public class PlayerJobTests
         scene.Motor.ReleaseMountedPose();
         Assert.False(scene.Motor.HasMountedPose);
         Assert.Equal(seat.position, scene.Player.transform.position);
+        Assert.True(scene.Player.GetComponent<CharacterController>().enabled);
     }
 
     [Fact]

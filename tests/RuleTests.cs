@@ -113,6 +113,12 @@ public class RuleTests
         InnScene scene = InnScene.Build();
         scene.Player.transform.position = new Vector3(10f, 0.25f, 0f);
         scene.Step(0.5f);
+        // One frame off the ground is within the grace too: the deck's whole turn still carries it.
+        Vector3 onDeck = Quaternion.Inverse(scene.Deck.rotation) * (scene.Player.transform.position - scene.Deck.position);
+        scene.Player.transform.position += Vector3.up * 0.05f;
+        scene.Step(3 * InnScene.FrameSeconds);
+        Vector3 carried = Quaternion.Inverse(scene.Deck.rotation) * (scene.Player.transform.position - scene.Deck.position);
+        Assert.Equal(0f, new Vector3(carried.x - onDeck.x, 0f, carried.z - onDeck.z).magnitude, 3);
         scene.Player.transform.position = new Vector3(0f, 0f, -5f);
         scene.Step(2 * InnScene.FrameSeconds);
         Assert.NotEqual(0f, scene.Player.transform.position.x);

@@ -172,6 +172,8 @@ namespace Player {
                 SetStabbing(false);
                 if (cameraPivot)
                     cameraPivot.localPosition = mountEntryEye;
+                if (controller)
+                    controller.enabled = mountedControllerEnabled;
                 return;
             }
             dismountPending = true;
@@ -679,7 +681,10 @@ namespace Player {
 
         void ApplyPlatformDelta(bool grounded) {
             if (!grounded) {
-                platform = null;
+                // A frame off the ground within the grace keeps the deck and its pose, so the next
+                // grounded frame carries the whole delta.
+                if (Time.frameCount - platformContactFrame > platformContactGrace)
+                    platform = null;
                 return;
             }
             // The capsule must still be standing on what was last observed, and contact
