@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
 
-// The rules the jobs rest on that the job tests do not already walk.
+// The rules the HUD and the motor rest on that the other tests do not already walk.
 public class RuleTests
 {
     [Theory]

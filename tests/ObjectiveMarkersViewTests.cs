@@ -7,8 +7,8 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Jobs 1 to 7: what the objective markers view shows each LateUpdate.
-public class HudJobTests
+// What the objective markers view shows each LateUpdate.
+public class ObjectiveMarkersViewTests
 {
     [Fact]
     public void DoorObjectivesFollowTheDeadlineAndTheTrip()

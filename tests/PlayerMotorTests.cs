@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
 
-// Jobs 8 to 16: the player's motor read from the Player input actions each Update.
-public class PlayerJobTests
+// The player's motor read from the Player input actions each Update.
+public class PlayerMotorTests
 {
     private const string Forward = "<Keyboard>/w";
 
