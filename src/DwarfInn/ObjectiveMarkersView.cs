@@ -399,7 +399,7 @@ namespace DwarfInn
             {
                 return;
             }
-            Alert bar = usedPings < pingMarkers.Count ? pingMarkers[usedPings] : AddPingMarker();
+            Alert pingMarker = usedPings < pingMarkers.Count ? pingMarkers[usedPings] : AddPingMarker();
             usedPings++;
 
             // Lifted 8 mm along the surface normal so the point sits just off the surface it was
@@ -408,14 +408,14 @@ namespace DwarfInn
             Vector3 viewport = camera.WorldToViewportPoint(pointPosition);
             Vector2 anchor = PingAnchor(viewport, edgeMargin);
 
-            bar.Root.anchorMin = anchor;
-            bar.Root.anchorMax = anchor;
-            bar.Root.anchoredPosition = Vector2.zero;
+            pingMarker.Root.anchorMin = anchor;
+            pingMarker.Root.anchorMax = anchor;
+            pingMarker.Root.anchoredPosition = Vector2.zero;
 
-            if (bar.Mark)
+            if (pingMarker.Mark)
             {
-                bar.Mark.text = "?";
-                bar.Mark.color = Color.white;
+                pingMarker.Mark.text = "?";
+                pingMarker.Mark.color = Color.white;
             }
 
             Vector3 delta = pointPosition - camera.transform.position;
@@ -428,12 +428,12 @@ namespace DwarfInn
             // enough.
             bool shaft = !IsOnScreen(viewport) || hidden || delta.magnitude > 12f || Mathf.Abs(Vector3.Dot(value.Normal.normalized, delta.normalized)) < 0.2f;
 
-            if (bar.Mark)
+            if (pingMarker.Mark)
             {
-                bar.Mark.gameObject.SetActive(shaft);
+                pingMarker.Mark.gameObject.SetActive(shaft);
             }
 
-            Transform backing = bar.Root.Find("Backing");
+            Transform backing = pingMarker.Root.Find("Backing");
             Image stem = backing ? backing.GetComponent<Image>() : null;
             if (stem)
             {
@@ -441,19 +441,19 @@ namespace DwarfInn
                 stem.gameObject.SetActive(shaft);
             }
 
-            if (bar.PlayerName)
+            if (pingMarker.PlayerName)
             {
-                bar.PlayerName.text = string.IsNullOrWhiteSpace(value.Name) ? "PLAYER" : value.Name;
-                bar.PlayerName.color = Color.Lerp(value.Color, Color.white, 0.35f);
-                bar.PlayerName.rectTransform.anchoredPosition = new Vector2(0f, shaft ? -38f : -24f);
+                pingMarker.PlayerName.text = string.IsNullOrWhiteSpace(value.Name) ? "PLAYER" : value.Name;
+                pingMarker.PlayerName.color = Color.Lerp(value.Color, Color.white, 0.35f);
+                pingMarker.PlayerName.rectTransform.anchoredPosition = new Vector2(0f, shaft ? -38f : -24f);
                 // The argument is the time elapsed since the ping: with a 4 second life set in
                 // ShowPing, a ping with 1.5 s left passes 2.5. This 4 must match that lifetime.
-                bar.PlayerName.alpha = Player.WorldMarkerView.Fade(4f - (value.EndsAt - Time.unscaledTime));
+                pingMarker.PlayerName.alpha = Player.WorldMarkerView.Fade(4f - (value.EndsAt - Time.unscaledTime));
             }
 
-            if (!bar.Root.gameObject.activeSelf)
+            if (!pingMarker.Root.gameObject.activeSelf)
             {
-                Show(bar.Root, ref bar.Pop, 0.3f, 0.25f);
+                Show(pingMarker.Root, ref pingMarker.Pop, 0.3f, 0.25f);
             }
         }
 
@@ -461,31 +461,31 @@ namespace DwarfInn
         {
             RectTransform rect = UnityProxy.Instantiate(alertPrototype, transform);
             rect.name = "Ping Objective";
-            Alert bar = new Alert { Root = rect, Mark = rect.Find("Mark")?.GetComponent<TMP_Text>() };
+            Alert pingMarker = new Alert { Root = rect, Mark = rect.Find("Mark")?.GetComponent<TMP_Text>() };
             var nameObj = new GameObject("Player Name", typeof(RectTransform), typeof(TextMeshProUGUI));
             nameObj.transform.SetParent(rect, false);
-            bar.PlayerName = nameObj.GetComponent<TextMeshProUGUI>();
-            if (bar.Mark)
+            pingMarker.PlayerName = nameObj.GetComponent<TextMeshProUGUI>();
+            if (pingMarker.Mark)
             {
-                bar.PlayerName.font = bar.Mark.font;
+                pingMarker.PlayerName.font = pingMarker.Mark.font;
             }
-            bar.PlayerName.fontSize = 18f;
-            bar.PlayerName.alignment = TextAlignmentOptions.Center;
-            bar.PlayerName.fontStyle = FontStyles.Bold;
+            pingMarker.PlayerName.fontSize = 18f;
+            pingMarker.PlayerName.alignment = TextAlignmentOptions.Center;
+            pingMarker.PlayerName.fontStyle = FontStyles.Bold;
             // Rich text is off so that a player's name is shown literally rather than read as
             // markup.
-            bar.PlayerName.richText = false;
-            bar.PlayerName.raycastTarget = false;
+            pingMarker.PlayerName.richText = false;
+            pingMarker.PlayerName.raycastTarget = false;
             var labelShadow = nameObj.AddComponent<Shadow>();
             labelShadow.effectColor = new Color(0f, 0f, 0f, 0.85f);
             labelShadow.effectDistance = new Vector2(1f, -1f);
-            bar.PlayerName.enableAutoSizing = true;
-            bar.PlayerName.fontSizeMin = 12f;
-            bar.PlayerName.fontSizeMax = 18f;
-            bar.PlayerName.rectTransform.anchorMin = bar.PlayerName.rectTransform.anchorMax = new Vector2(0.5f, 0.5f);
-            bar.PlayerName.rectTransform.sizeDelta = new Vector2(180f, 28f);
-            pingMarkers.Add(bar);
-            return bar;
+            pingMarker.PlayerName.enableAutoSizing = true;
+            pingMarker.PlayerName.fontSizeMin = 12f;
+            pingMarker.PlayerName.fontSizeMax = 18f;
+            pingMarker.PlayerName.rectTransform.anchorMin = pingMarker.PlayerName.rectTransform.anchorMax = new Vector2(0.5f, 0.5f);
+            pingMarker.PlayerName.rectTransform.sizeDelta = new Vector2(180f, 28f);
+            pingMarkers.Add(pingMarker);
+            return pingMarker;
         }
 
         public static GuestBadgeKind GuestBadge(bool generous, bool deeplyAsleep, bool gloveSleep = false)
