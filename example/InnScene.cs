@@ -177,7 +177,7 @@ public sealed class InnScene
             ("alertPrototype", Widget(rect, "Alert Prototype", true, "Mark", "Backing")),
             ("statusPrototype", Widget(rect, "Status Prototype", true, "Mark")),
             ("tutorialPrototype", Widget(rect, "Tutorial Prototype", false, "Label")));
-        ((RectTransform)root.transform.Find("Alert Prototype")).Find("Mark").GetComponent<TMP_Text>().text = "!";
+        rect.Find("Alert Prototype").Find("Mark").GetComponent<TMP_Text>().text = "!";
         root.SetActive(true);
         return view;
     }

@@ -109,7 +109,7 @@ namespace Player {
         /// more than it did.
         /// </summary>
         public static Vector2 NormalizePointerDelta(Vector2 delta, int pixelHeight)
-            => delta * (ReferencePointerHeight / Mathf.Max(1, (float)pixelHeight));
+            => delta * (ReferencePointerHeight / Mathf.Max(1, pixelHeight));
 
         public const float ReferencePointerHeight = 1080f;
 
